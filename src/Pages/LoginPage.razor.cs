@@ -26,7 +26,7 @@ namespace BelraNo.Blazor.MsAppClient.Pages
 {
     [MkbPageName("LoginPage")]
     [AllowAnonymous]
-    [Layout(typeof(MsIndependenceLayout))]
+    [Layout(typeof(MsFullPageLayout))]
     [InteractiveAutoRenderMode]
     public class LoginPage : ComponentBase
     {

@@ -1,0 +1,24 @@
+using BelraNo.Database;
+using SqlSugar;
+
+namespace BelraNo.Blazor.MsAppClient.Data.Entitys
+{
+    /// <summary>
+    /// IP 白名单
+    /// </summary>
+    [SugarTable("mk_ms_access_ip_whitelist")]
+    public class AccessIpWhitelistEntity : BaseEntity
+    {
+        /// <summary>
+        /// 安全类型
+        /// </summary>
+        [SugarColumn(ColumnName = "type")]
+        public MsSecurityTypeEnum Type { get; set; }
+
+        /// <summary>
+        /// IP 地址
+        /// </summary>
+        [SugarColumn(ColumnName = "ip_address", Length = 50)]
+        public string IpAddress { get; set; } = string.Empty;
+    }
+}
