@@ -22,7 +22,7 @@ public class MsAppClientService : IMsAppClientService
 
     public const string SignOutPath = "_msapp/signout";
 
-    private const string TicketPurpose = "MsAppClient.SignIn";
+    public const string TicketPurpose = "MsAppClient.SignIn";
 
     private readonly IMsAppService AppService;
     private readonly IMsMemberService MemberService;
