@@ -3,9 +3,16 @@ using BelraNo.Blazor.MsAppClient;
 using BelraNo.Blazor.MsAppClient.Providers;
 using BelraNo.Blazor.MsAppClient.Services;
 using Microsoft.AspNetCore.Builder;
+using Masa.Blazor;
+using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
 using Microsoft.AspNetCore.DataProtection;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.Options;
+using BelraNo;
+using BelraNo.Supports;
+using SqlSugar;
 using Microsoft.AspNetCore.Mvc.Testing;
 using Microsoft.Extensions.DependencyInjection;
 
@@ -47,12 +54,30 @@ public class HostFixture : WebApplicationFactory<Program>
         context.Services.AddMasaBlazor();
         context.Services.AddScoped<IMsAppClientService, MsAppClientService>();
         context.Services.AddScoped<AuthenticationStateProvider, MsAppAuthenticationServiceProvider>();
-        context.Services.AddFallbackServiceProvider(Services);
+        foreach (var type in new[] { typeof(IHttpContextAccessor), typeof(IMsAppService), typeof(IMsMemberService), typeof(ICaptchaProvider), typeof(IDataProtectionProvider),
+            typeof(IOptionsMonitor<MsAppClientSettingsOptions>), typeof(IOptions<AppSettingsOptions>), typeof(ISqlSugarClient), typeof(IStorageProvider), typeof(IMaterialService) })
+        {
+            context.Services.AddSingleton(type, Services.GetRequiredService(type));
+        }
         var identity = memberId == null ? null : Get<IMsMemberService>().GetMsAppAuthUserByAccount(memberId.Value);
         var user = identity == null ? new System.Security.Claims.ClaimsPrincipal() : MsAppClientService.CreatePrincipal(identity);
         ((MsAppAuthenticationServiceProvider)context.Services.GetRequiredService<AuthenticationStateProvider>()).SetAuthenticationState(Task.FromResult(new AuthenticationState(user)));
         return context;
     }
+
+    /// <summary>
+    /// The component inside an MApp, which shows the snackbars.
+    /// </summary>
+    public static RenderFragment InApp<T>() where T : IComponent => builder =>
+    {
+        builder.OpenComponent<MApp>(0);
+        builder.AddAttribute(1, "ChildContent", (RenderFragment)(content =>
+        {
+            content.OpenComponent<T>(2);
+            content.CloseComponent();
+        }));
+        builder.CloseComponent();
+    };
 
     private class RemoteIpStartupFilter : IStartupFilter
     {

@@ -11,6 +11,7 @@ public class LoginFormModel
     /// reads and writes identical keys.
     /// </summary>
     [Required(ErrorMessage = "帐号不能为空")]
+    [AccountValidator]
     [JsonPropertyName("account")]
     [JsonProperty("account")]
     public string Account { get; set; } = "";
