@@ -74,14 +74,8 @@ public class MenuNode
     /// </summary>
     public string GetFirstNodeUrl()
     {
-        MenuNode node = this;
-        // Descends only through the first child each time, so a first child with no URL and no
-        // children yields null even if a later sibling has one.
-        while (node != null && string.IsNullOrEmpty(node.Url))
-        {
-            node = node.Items.Any() ? node.Items.ElementAt(0) : null;
-        }
-        return node?.Url;
+        // Depth first: this node's URL, else the first one found under its children in order.
+        return string.IsNullOrEmpty(Url) ? Items.Select(item => item.GetFirstNodeUrl()).FirstOrDefault(url => !string.IsNullOrEmpty(url)) : Url;
     }
 
     /// <summary>
