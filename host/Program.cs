@@ -43,7 +43,12 @@ services.AddAuthentication(CookieAuthenticationDefaults.AuthenticationScheme).Ad
     };
 });
 services.AddAuthorizationBuilder().AddPolicy(MsAuthorizeAttribute.PolicyName, policy => policy.AddRequirements(new MsAuthorizeRequirement()));
-services.AddControllers(options => options.Filters.Add<MsAppResultProvider>()).AddDataviewControllers(typeof(IMsAppClientService).Assembly);
+services.AddControllers(options =>
+{
+    options.Filters.Add<MsAppResultProvider>();
+    // Entity fields are checked by their own annotations only, not by nullability.
+    options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true;
+}).AddDataviewControllers(typeof(IMsAppClientService).Assembly);
 services.AddSwaggerGen(options => options.CustomSchemaIds(type => type.FullName));
 
 var app = builder.Build();
