@@ -80,9 +80,8 @@ public class MaterialManager : ComponentBase
             {
                 transition.OpenComponent<MaterialMkbUploadButton>(19);
                 transition.AddComponentParameter(20, "Type", MaterialType);
-                // Only the first selected group is used. A null list gives null. An empty list
-                // gives 0, because FirstOrDefault on List<long> returns default(long).
-                transition.AddComponentParameter(21, "GroupId", MaterialGroupIds?.FirstOrDefault());
+                // Only the first selected group is used; a null or empty list gives null.
+                transition.AddComponentParameter(21, "GroupId", MaterialGroupIds?.Cast<long?>().FirstOrDefault());
                 transition.AddComponentParameter(22, "Dark", true);
                 transition.AddComponentParameter(23, "Absolute", true);
                 transition.AddComponentParameter(24, "Right", true);
