@@ -12,6 +12,7 @@ using BelraNo.Supports;
 using Host;
 using Microsoft.AspNetCore.Authentication.Cookies;
 using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.Extensions.FileProviders;
 using Microsoft.Extensions.Options;
 using SqlSugar;
 
@@ -56,8 +57,11 @@ SysaLio.Services = app.Services;
 MkApp.WebHostEnvironment = app.Environment;
 Seed.Load(app.Services, Path.Combine(app.Environment.ContentRootPath, "seed.json"));
 
-app.UsePathBase("/" + app.Services.GetRequiredService<IOptions<MsAppClientSettingsOptions>>().Value.BasePath);
-app.UseStaticFiles();
+var basePath = "/" + app.Services.GetRequiredService<IOptions<MsAppClientSettingsOptions>>().Value.BasePath;
+// Files stored at run time (uploads) under the web root, served before the path base routes the
+// request; MapStaticAssets serves the built ones.
+app.UseStaticFiles(new StaticFileOptions { RequestPath = basePath, FileProvider = new PhysicalFileProvider(app.Environment.WebRootPath) });
+app.UsePathBase(basePath);
 app.UseRouting();
 app.UseMiddleware<IpAccessControlMiddleware>();
 app.UseAuthentication();
