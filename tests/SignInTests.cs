@@ -105,8 +105,9 @@ public class SignInTests(HostFixture host)
         string Validate(BunitContext context, string account)
         {
             var results = new List<ValidationResult>();
-            Validator.TryValidateProperty(account, new ValidationContext(new LoginFormModel(), context.Services, null) { MemberName = nameof(LoginFormModel.Account) }, results);
-            return results.SingleOrDefault()?.ErrorMessage;
+            var form = new LoginFormModel { Account = account, Password = "right123", VCode = "1" };
+            Validator.TryValidateObject(form, new ValidationContext(form, context.Services, null), results, true);
+            return results.SingleOrDefault(result => result.MemberNames.Contains(nameof(LoginFormModel.Account)))?.ErrorMessage;
         }
         var client = host.Blazor();
         for (int i = 0; i < 5; i++)

@@ -29,7 +29,7 @@ public class AccountValidatorAttribute : ValidationAttribute
             //账号验证错误次数过多，锁定登录
             if (errerTimes + 1 > config.AllowLoginMaxErrCount)
             {
-                return new ValidationResult($"由于账号错误次数过多，账号已被锁定，请{config.LoginErrerLockDuration}分钟后重试！");
+                return new ValidationResult($"由于账号错误次数过多，账号已被锁定，请{config.LoginErrerLockDuration}分钟后重试！", [context.MemberName!]);
             }
 
             var user = member?.GetMsAppAuthUserByAccount(value.ToString()!);
@@ -37,7 +37,7 @@ public class AccountValidatorAttribute : ValidationAttribute
             {
                 //超时时间(默认15分钟后删除统计的验证错误次数)
                 cache.SetString(LoginAccountValidateCachekey + host.ClientId, (errerTimes + 1).ToString(), new DistributedCacheEntryOptions() { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(config.LoginErrerLockDuration) });
-                return new ValidationResult("账号或邮箱错误！");
+                return new ValidationResult("账号或邮箱错误！", [context.MemberName!]);
             }
 
             if (config.UseLoginErrerLock && user.IsLock == 1)
@@ -53,7 +53,7 @@ public class AccountValidatorAttribute : ValidationAttribute
                 }
                 if (now <= unlockDatetime)
                 {
-                    return new ValidationResult($"账号已被锁定，请{user.UnlockDatetime}后重试！");
+                    return new ValidationResult($"账号已被锁定，请{user.UnlockDatetime}后重试！", [context.MemberName!]);
                 }
             }
         }
