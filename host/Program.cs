@@ -50,7 +50,7 @@ services.AddControllers(options =>
     // Entity fields are checked by their own annotations only, not by nullability.
     options.SuppressImplicitRequiredAttributeForNonNullableReferenceTypes = true;
 }).AddDataviewControllers(typeof(IMsAppClientService).Assembly);
-services.AddSwaggerGen(options => options.CustomSchemaIds(type => type.FullName));
+services.AddSwaggerGen();
 
 var app = builder.Build();
 SysaLio.Services = app.Services;
