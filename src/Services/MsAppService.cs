@@ -50,7 +50,7 @@ public class MsAppService : IMsAppService
     /// </summary>
     public MsAuthUserIdentity Login(string account, string password)
     {
-        var member = MemberService.GetFirst(m => m.Account == account || m.Email == account);
+        var member = FindMember(account);
         if (member == null)
         {
             WriteLoginLog(account, MsLoginStatusEnum.FAIL);
@@ -87,7 +87,7 @@ public class MsAppService : IMsAppService
 
     public MsAuthUserIdentity VerifyCodeLogin(string account, string code)
     {
-        var member = MemberService.GetFirst(m => m.Account == account || m.Email == account);
+        var member = FindMember(account);
         if (member == null || string.IsNullOrEmpty(code) || GetLoginVerifyCode(member.Account) != code)
         {
             WriteLoginLog(account, MsLoginStatusEnum.FAIL);
@@ -119,6 +119,8 @@ public class MsAppService : IMsAppService
     {
         DbContext.Insertable(new MsOperateLogEntity { Desc = desc, Content = content, OperateUserId = operateUserId, CreateTime = DateTime.Now }).ExecuteCommand();
     }
+
+    private MsMemberEntity FindMember(string account) => MemberService.GetFirst(m => m.Account == account || m.Email == account);
 
     private bool IsLocked(MsMemberEntity member) =>
         MsOptions.CurrentValue.UseLoginErrerLock && member.IsLock == 1
