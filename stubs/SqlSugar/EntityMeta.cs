@@ -99,9 +99,6 @@ namespace SqlSugar
         // A key that marks a not-yet-stored row: null or numeric zero.
         public static bool IsNewKey(object k) => k == null || (IsIntegral(k) && Convert.ToInt64(k) == 0);
 
-        public static List<object> Expand(object v) =>
-            v is IEnumerable e && v is not string ? e.Cast<object>().ToList() : new List<object> { v };
-
         public static IList NewList(Type elementType) => (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(elementType));
     }
 }

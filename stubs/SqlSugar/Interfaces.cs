@@ -9,7 +9,6 @@ namespace SqlSugar
         IInsertable<T> Insertable<T>(T insertObj) where T : class, new();
         IInsertable<T> Insertable<T>(List<T> insertObjs) where T : class, new();
         IUpdateable<T> Updateable<T>(T updateObj) where T : class, new();
-        IDeleteable<T> Deleteable<T>() where T : class, new();
         INavTask<T> InsertNav<T>(T rootObject) where T : class, new();
         INavTask<T> UpdateNav<T>(T rootObject) where T : class, new();
         INavTask<T> DeleteNav<T>(Expression<Func<T, bool>> whereExpression) where T : class, new();
@@ -18,14 +17,11 @@ namespace SqlSugar
     public interface ISugarQueryable<T> where T : class, new()
     {
         ISugarQueryable<T> Where(Expression<Func<T, bool>> expression);
-        ISugarQueryable<T> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc);
         ISugarQueryable<T> IncludesAllFirstLayer(params string[] ignoreProperyNameList);
-        bool Any();
         bool Any(Expression<Func<T, bool>> expression);
         T First();
         T First(Expression<Func<T, bool>> expression);
         T InSingle(object pkValue);
-        int Count();
         List<T> ToList();
         List<T> ToPageList(int pageNumber, int pageSize, ref int totalNumber);
     }
@@ -33,18 +29,10 @@ namespace SqlSugar
     public interface IInsertable<T> where T : class, new()
     {
         int ExecuteCommand();
-        long ExecuteReturnBigIdentity();
     }
 
     public interface IUpdateable<T> where T : class, new()
     {
-        int ExecuteCommand();
-    }
-
-    public interface IDeleteable<T> where T : class, new()
-    {
-        IDeleteable<T> Where(Expression<Func<T, bool>> expression);
-        IDeleteable<T> In(object primaryKeyValue);
         int ExecuteCommand();
     }
 
@@ -57,16 +45,9 @@ namespace SqlSugar
     public interface ISimpleClient<T> where T : class, new()
     {
         ISqlSugarClient Context { get; set; }
-        ISugarQueryable<T> AsQueryable();
         T GetById(object id);
-        List<T> GetList();
-        List<T> GetList(Expression<Func<T, bool>> whereExpression);
         T GetFirst(Expression<Func<T, bool>> whereExpression);
-        bool IsAny(Expression<Func<T, bool>> whereExpression);
         bool Insert(T insertObj);
-        long InsertReturnBigIdentity(T insertObj);
         bool Update(T updateObj);
-        bool DeleteById(object id);
-        bool Delete(Expression<Func<T, bool>> whereExpression);
     }
 }

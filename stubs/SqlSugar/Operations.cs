@@ -7,30 +7,17 @@ namespace SqlSugar
     {
         readonly SqlSugarClient db;
         readonly List<Func<T, bool>> wheres = new();
-        readonly List<(Func<T, object> Key, bool Desc)> orders = new();
         string[] include; // null: navigations are not filled
 
         public SugarQueryable(SqlSugarClient db) { this.db = db; }
 
         public ISugarQueryable<T> Where(Expression<Func<T, bool>> expression) { wheres.Add(expression.Compile()); return this; }
 
-        public ISugarQueryable<T> OrderBy(Expression<Func<T, object>> expression, OrderByType type = OrderByType.Asc)
-        {
-            orders.Add((expression.Compile(), type == OrderByType.Desc));
-            return this;
-        }
-
         public ISugarQueryable<T> IncludesAllFirstLayer(params string[] ignoreProperyNameList) { include = ignoreProperyNameList ?? []; return this; }
 
-        // Filtered, ordered snapshot; later OrderBy calls act as ThenBy.
-        IEnumerable<T> Rows(Func<T, bool> extra = null)
-        {
-            var q = db.Read(typeof(T)).Cast<T>().Where(x => wheres.All(w => w(x)) && (extra == null || extra(x)));
-            IOrderedEnumerable<T> o = null;
-            foreach (var (key, desc) in orders)
-                o = o == null ? (desc ? q.OrderByDescending(key) : q.OrderBy(key)) : (desc ? o.ThenByDescending(key) : o.ThenBy(key));
-            return o ?? q;
-        }
+        // Filtered snapshot, in insertion order.
+        IEnumerable<T> Rows(Func<T, bool> extra = null) =>
+            db.Read(typeof(T)).Cast<T>().Where(x => wheres.All(w => w(x)) && (extra == null || extra(x)));
 
         List<T> Load(IEnumerable<T> items)
         {
@@ -39,7 +26,6 @@ namespace SqlSugar
             return list;
         }
 
-        public bool Any() => Rows().Any();
         public bool Any(Expression<Func<T, bool>> expression) => Rows(expression.Compile()).Any();
         public T First() => Load(Rows().Take(1)).FirstOrDefault();
         public T First(Expression<Func<T, bool>> expression) => Load(Rows(expression.Compile()).Take(1)).FirstOrDefault();
@@ -50,7 +36,6 @@ namespace SqlSugar
             return Load(Rows(x => Values.Same(m.KeyOf(x), pkValue)).Take(1)).FirstOrDefault();
         }
 
-        public int Count() => Rows().Count();
         public List<T> ToList() => Load(Rows());
 
         public List<T> ToPageList(int pageNumber, int pageSize, ref int totalNumber)
@@ -73,13 +58,6 @@ namespace SqlSugar
             lock (db.Sync) foreach (var o in objs) db.Insert(o);
             return objs.Count;
         }
-
-        public long ExecuteReturnBigIdentity()
-        {
-            object first;
-            lock (db.Sync) first = objs.Select(db.Insert).ToList().FirstOrDefault();
-            return Values.IsIntegral(first) ? Convert.ToInt64(first) : 0;
-        }
     }
 
     internal sealed class SugarUpdateable<T> : IUpdateable<T> where T : class, new()
@@ -90,33 +68,6 @@ namespace SqlSugar
         public SugarUpdateable(SqlSugarClient db, T obj) { this.db = db; this.obj = obj; }
 
         public int ExecuteCommand() => obj == null ? 0 : db.Update(obj);
-    }
-
-    internal sealed class SugarDeleteable<T> : IDeleteable<T> where T : class, new()
-    {
-        readonly SqlSugarClient db;
-        readonly List<Func<T, bool>> wheres = new();
-        List<object> keys; // null: no In() given
-
-        public SugarDeleteable(SqlSugarClient db) { this.db = db; }
-
-        public IDeleteable<T> Where(Expression<Func<T, bool>> expression) { wheres.Add(expression.Compile()); return this; }
-
-        // Accepts a single key or a collection of keys.
-        public IDeleteable<T> In(object primaryKeyValue)
-        {
-            (keys ??= new List<object>()).AddRange(Values.Expand(primaryKeyValue));
-            return this;
-        }
-
-        public int ExecuteCommand()
-        {
-            if (wheres.Count == 0 && keys == null) return 0;
-            var m = EntityMeta.Of(typeof(T));
-            return db.Delete(typeof(T), r =>
-                (keys == null || keys.Any(k => Values.Same(k, m.KeyOf(r)))) &&
-                (wheres.Count == 0 || wheres.All(w => w((T)m.Materialize(r)))));
-        }
     }
 
     internal enum NavMode { Insert, Update, Delete }

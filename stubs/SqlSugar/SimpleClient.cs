@@ -9,16 +9,9 @@ namespace SqlSugar
         public SimpleClient(ISqlSugarClient context) { Context = context; }
 
         public virtual ISqlSugarClient Context { get; set; }
-        public virtual ISugarQueryable<T> AsQueryable() => Context.Queryable<T>();
-        public virtual T GetById(object id) => AsQueryable().InSingle(id);
-        public virtual List<T> GetList() => AsQueryable().ToList();
-        public virtual List<T> GetList(Expression<Func<T, bool>> whereExpression) => AsQueryable().Where(whereExpression).ToList();
-        public virtual T GetFirst(Expression<Func<T, bool>> whereExpression) => AsQueryable().First(whereExpression);
-        public virtual bool IsAny(Expression<Func<T, bool>> whereExpression) => AsQueryable().Any(whereExpression);
+        public virtual T GetById(object id) => Context.Queryable<T>().InSingle(id);
+        public virtual T GetFirst(Expression<Func<T, bool>> whereExpression) => Context.Queryable<T>().First(whereExpression);
         public virtual bool Insert(T insertObj) => Context.Insertable(insertObj).ExecuteCommand() > 0;
-        public virtual long InsertReturnBigIdentity(T insertObj) => Context.Insertable(insertObj).ExecuteReturnBigIdentity();
         public virtual bool Update(T updateObj) => Context.Updateable(updateObj).ExecuteCommand() > 0;
-        public virtual bool DeleteById(object id) => Context.Deleteable<T>().In(id).ExecuteCommand() > 0;
-        public virtual bool Delete(Expression<Func<T, bool>> whereExpression) => Context.Deleteable<T>().Where(whereExpression).ExecuteCommand() > 0;
     }
 }

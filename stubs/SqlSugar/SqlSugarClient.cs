@@ -21,7 +21,6 @@ namespace SqlSugar
         public IInsertable<T> Insertable<T>(T insertObj) where T : class, new() => new SugarInsertable<T>(this, new List<T> { insertObj });
         public IInsertable<T> Insertable<T>(List<T> insertObjs) where T : class, new() => new SugarInsertable<T>(this, insertObjs);
         public IUpdateable<T> Updateable<T>(T updateObj) where T : class, new() => new SugarUpdateable<T>(this, updateObj);
-        public IDeleteable<T> Deleteable<T>() where T : class, new() => new SugarDeleteable<T>(this);
         public INavTask<T> InsertNav<T>(T rootObject) where T : class, new() => new NavTask<T>(this, NavMode.Insert, rootObject, null);
         public INavTask<T> UpdateNav<T>(T rootObject) where T : class, new() => new NavTask<T>(this, NavMode.Update, rootObject, null);
         public INavTask<T> DeleteNav<T>(Expression<Func<T, bool>> whereExpression) where T : class, new() =>
