@@ -3,13 +3,11 @@ using Microsoft.AspNetCore.Hosting;
 namespace BelraNo.Supports;
 
 /// <summary>
-/// A stored file: the path that serves it back, its name and size.
+/// A stored file: the path that serves it back.
 /// </summary>
 public class StorageResult
 {
     public string Path { get; set; }
-    public string FileName { get; set; }
-    public long Size { get; set; }
 }
 
 public interface IStorageProvider
@@ -35,6 +33,6 @@ public class LocalStorageProvider(IWebHostEnvironment environment) : IStoragePro
         {
             await stream.CopyToAsync(file);
         }
-        return new StorageResult { Path = relative, FileName = name, Size = new FileInfo(fullPath).Length };
+        return new StorageResult { Path = relative };
     }
 }
