@@ -38,7 +38,7 @@ public class HostFixture : WebApplicationFactory<Program>
     public async Task<HttpClient> SignedIn(long memberId)
     {
         var client = Client();
-        var ticket = Get<IDataProtectionProvider>().CreateProtector(MsAppClientService.TicketPurpose).ToTimeLimitedDataProtector().Protect(memberId.ToString(), TimeSpan.FromMinutes(1));
+        var ticket = MsAppClientService.CreateTicket(Get<IDataProtectionProvider>(), memberId);
         var answer = await client.GetAsync($"{MsAppClientService.SignInPath}?ticket={Uri.EscapeDataString(ticket)}&rt=/ms/");
         Assert.Equal(HttpStatusCode.Redirect, answer.StatusCode);
         return client;

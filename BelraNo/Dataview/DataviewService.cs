@@ -37,7 +37,7 @@ public class DataviewService<T>(ISqlSugarClient db) where T : BaseEntity, new()
     /// </summary>
     public T Get(long id, bool withIgnored = false)
     {
-        var item = db.Queryable<T>().IncludesAllFirstLayer().Where(x => x.Id == id).First();
+        var item = db.Queryable<T>().IncludesAllFirstLayer().InSingle(id);
         if (item != null && !withIgnored)
         {
             HideIgnored(item);

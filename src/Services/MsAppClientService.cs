@@ -22,14 +22,14 @@ public class MsAppClientService : IMsAppClientService
 
     public const string SignOutPath = "_msapp/signout";
 
-    public const string TicketPurpose = "MsAppClient.SignIn";
+    private const string TicketPurpose = "MsAppClient.SignIn";
 
     private readonly IMsAppService AppService;
     private readonly IMsMemberService MemberService;
     private readonly ICaptchaProvider CaptchaProvider;
     private readonly NavigationManager Navigation;
     private readonly AuthenticationStateProvider AuthProvider;
-    private readonly ITimeLimitedDataProtector TicketProtector;
+    private readonly IDataProtectionProvider ProtectionProvider;
     private readonly IOptionsMonitor<MsAppClientSettingsOptions> MsOptions;
 
     /// <summary>
@@ -45,7 +45,7 @@ public class MsAppClientService : IMsAppClientService
         CaptchaProvider = captchaProvider;
         Navigation = navigation;
         AuthProvider = authProvider;
-        TicketProtector = protectionProvider.CreateProtector(TicketPurpose).ToTimeLimitedDataProtector();
+        ProtectionProvider = protectionProvider;
         MsOptions = options;
     }
 
@@ -108,7 +108,7 @@ public class MsAppClientService : IMsAppClientService
             return false;
         }
         await ((AbsAuthenticationServiceProvider)AuthProvider).SignInAsync(CreatePrincipal(identity));
-        PendingSignPath = $"{SignInPath}?ticket={Uri.EscapeDataString(TicketProtector.Protect(identity.Id.ToString(), TimeSpan.FromMinutes(1)))}";
+        PendingSignPath = $"{SignInPath}?ticket={Uri.EscapeDataString(CreateTicket(ProtectionProvider, identity.Id))}";
         return true;
     }
 
@@ -160,6 +160,13 @@ public class MsAppClientService : IMsAppClientService
         Navigation.NavigateTo(url, forceLoad);
     }
 
+    /// <summary>
+    /// The short-lived protected ticket that the sign-in endpoint turns into the member's cookie.
+    /// </summary>
+    public static string CreateTicket(IDataProtectionProvider protection, long memberId) => TicketProtector(protection).Protect(memberId.ToString(), TimeSpan.FromMinutes(1));
+
+    private static ITimeLimitedDataProtector TicketProtector(IDataProtectionProvider protection) => protection.CreateProtector(TicketPurpose).ToTimeLimitedDataProtector();
+
     public static ClaimsPrincipal CreatePrincipal(MsAuthUserIdentity identity) => new(new ClaimsIdentity(
     [
         new Claim(ClaimTypes.NameIdentifier, identity.Id.ToString()),
@@ -177,7 +184,7 @@ public class MsAppClientService : IMsAppClientService
             MsAuthUserIdentity identity;
             try
             {
-                identity = members.GetMsAppAuthUserByAccount(long.Parse(protection.CreateProtector(TicketPurpose).ToTimeLimitedDataProtector().Unprotect(ticket)));
+                identity = members.GetMsAppAuthUserByAccount(long.Parse(TicketProtector(protection).Unprotect(ticket)));
             }
             catch (CryptographicException)
             {
