@@ -58,18 +58,23 @@ MkApp.WebHostEnvironment = app.Environment;
 Seed.Load(app.Services, Path.Combine(app.Environment.ContentRootPath, "seed.json"));
 
 var basePath = "/" + app.Services.GetRequiredService<IOptions<MsAppClientSettingsOptions>>().Value.BasePath;
+app.UseMiddleware<IpAccessControlMiddleware>();
 // Files stored at run time (uploads) under the web root, served before the path base routes the
 // request; MapStaticAssets serves the built ones.
 app.UseStaticFiles(new StaticFileOptions { RequestPath = basePath, FileProvider = new PhysicalFileProvider(app.Environment.WebRootPath) });
 app.UsePathBase(basePath);
 app.UseRouting();
-app.UseMiddleware<IpAccessControlMiddleware>();
 app.UseAuthentication();
 app.UseAuthorization();
 app.UseAntiforgery();
 if (app.Environment.IsDevelopment())
 {
-    app.UseSwagger(options => options.RouteTemplate = "doc/swagger/{documentName}/swagger.json");
+    app.UseSwagger(options =>
+    {
+        options.RouteTemplate = "doc/swagger/{documentName}/swagger.json";
+        // The UI is served outside the base path; its calls go through the base path, where the cookie is sent.
+        options.PreSerializeFilters.Add((document, _) => document.Servers = [new Microsoft.OpenApi.OpenApiServer { Url = basePath }]);
+    });
     app.UseSwaggerUI(options =>
     {
         options.RoutePrefix = "doc/swagger";
@@ -90,7 +95,8 @@ namespace Host
     public record Seed(
         List<MsMemberEntity> Members, List<MsRoleEntity> Roles, List<MsMemberRoleEntity> MemberRoles, List<MsMenuEntity> Menus,
         List<MsRouteEntity> Routes, List<MsPermissionPointDefEntity> PermissionPoints, List<MsRoleRouteEntity> RoleRoutes,
-        List<MsRolePermissionPointEntity> RolePermissionPoints, List<SystemConfigEntity> Configs, List<MaterialGroupEntity> MaterialGroups)
+        List<MsRolePermissionPointEntity> RolePermissionPoints, List<SystemConfigEntity> Configs, List<MaterialGroupEntity> MaterialGroups,
+        List<DenyAccessIpListEntity> DenyAccessIps, List<AccessIpWhitelistEntity> AccessIpWhitelist)
     {
         public static void Load(IServiceProvider services, string path)
         {
@@ -107,6 +113,8 @@ namespace Host
             Insert(db, seed.RolePermissionPoints);
             Insert(db, seed.Configs);
             Insert(db, seed.MaterialGroups);
+            Insert(db, seed.DenyAccessIps);
+            Insert(db, seed.AccessIpWhitelist);
             var members = services.GetRequiredService<IMsMemberService>();
             for (int i = 0; i < seed.Members.Count; i++)
             {

@@ -7,6 +7,7 @@ using BelraNo.Blazor.MsAppClient;
 using BelraNo.Blazor.MsAppClient.Data.Entitys;
 using BelraNo.Blazor.MsAppClient.Data.Enums;
 using BelraNo.Blazor.MsAppClient.Services;
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.Extensions.Options;
 using SqlSugar;
 
@@ -110,7 +111,16 @@ public class ApiTests(HostFixture host)
         var client = await host.SignedIn(1);
         var invalid = await client.PostAsync("api/MsRole", new StringContent("{", Encoding.UTF8, "application/json"));
         Assert.Equal(400, (int)JsonNode.Parse(await invalid.Content.ReadAsStringAsync())["code"]);
-        Assert.Equal(500, (int)(await Call(client, HttpMethod.Get, "api/MsRole/999"))["code"]);
+        var missing = await Call(client, HttpMethod.Get, "api/MsRole/999");
+        Assert.Equal((500, "数据 999 不存在"), ((int)missing["code"], (string)missing["msg"]));
+    }
+
+    [Fact]
+    public async Task SwaggerDocumentCallsThroughTheBasePath()
+    {
+        var document = JsonNode.Parse(await host.Client().GetStringAsync("/doc/swagger/v1/swagger.json"));
+        Assert.Equal("/ms", (string)document["servers"][0]["url"]);
+        Assert.NotNull(document["paths"]["/api/MsRole"]);
     }
 
     [Fact]
@@ -118,15 +128,18 @@ public class ApiTests(HostFixture host)
     {
         var db = host.Get<ISqlSugarClient>();
         var options = host.Get<IOptionsMonitor<MsAppClientSettingsOptions>>().CurrentValue;
-        async Task<string> Visit(string ip)
+        async Task<string> Visit(string ip, string path = "login")
         {
-            var request = new HttpRequestMessage(HttpMethod.Get, "login");
+            var request = new HttpRequestMessage(HttpMethod.Get, path);
             request.Headers.Add("X-Test-Ip", ip);
             return await (await host.Client().SendAsync(request)).Content.ReadAsStringAsync();
         }
         db.Insertable(new DenyAccessIpListEntity { Type = MsSecurityTypeEnum.ACCESS, IpAddress = "198.51.100.7" }).ExecuteCommand();
         db.Insertable(new AccessIpWhitelistEntity { Type = MsSecurityTypeEnum.ACCESS, IpAddress = "198.51.100.8" }).ExecuteCommand();
         Assert.Equal("{\"code\":403,\"msg\":\"拒绝访问\"}", await Visit("198.51.100.7"));
+        File.WriteAllText(Path.Combine(host.Get<IWebHostEnvironment>().WebRootPath, "uploads", "ip.txt"), "file");
+        Assert.Contains("拒绝访问", await Visit("198.51.100.7", "uploads/ip.txt"));
+        Assert.Equal("file", await Visit("198.51.100.9", "uploads/ip.txt"));
         Assert.Contains("<html", await Visit("198.51.100.9"));
         try
         {

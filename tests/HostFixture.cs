@@ -55,7 +55,7 @@ public class HostFixture : WebApplicationFactory<Program>
         context.Services.AddScoped<IMsAppClientService, MsAppClientService>();
         context.Services.AddScoped<AuthenticationStateProvider, MsAppAuthenticationServiceProvider>();
         foreach (var type in new[] { typeof(IHttpContextAccessor), typeof(IMsAppService), typeof(IMsMemberService), typeof(ICaptchaProvider), typeof(IDataProtectionProvider),
-            typeof(IOptionsMonitor<MsAppClientSettingsOptions>), typeof(IOptions<AppSettingsOptions>), typeof(ISqlSugarClient), typeof(IStorageProvider), typeof(IMaterialService) })
+            typeof(IOptionsMonitor<MsAppClientSettingsOptions>), typeof(IOptions<AppSettingsOptions>), typeof(ISqlSugarClient), typeof(IStorageProvider), typeof(IMaterialService), typeof(IIpAccessControlService) })
         {
             context.Services.AddSingleton(type, Services.GetRequiredService(type));
         }

@@ -5,6 +5,10 @@ using BelraNo.Blazor.MsAppClient.Data.Enums;
 using BelraNo.Blazor.MsAppClient.DataModels;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Options;
+using BelraNo.Blazor.MsAppClient.Data.Entitys;
+using BelraNo.Blazor.MsAppClient.Services;
+using SqlSugar;
 
 namespace Tests;
 
@@ -28,14 +32,25 @@ public class MenuTests(HostFixture host)
         var editor = host.Blazor(2).Services.GetRequiredService<IMsAppClientService>().GetAppMenus();
         Assert.Equal("素材管理", Assert.Single(Assert.Single(editor).Items).Title);
         Assert.Empty(host.Blazor().Services.GetRequiredService<IMsAppClientService>().GetAppMenus());
+
+        var members = host.Get<IMsMemberService>();
+        Assert.Equal(host.Get<ISqlSugarClient>().Queryable<MsPermissionPointDefEntity>().ToList().Select(point => point.Code), members.GetLoginMemberPermissionPoints(1).Select(point => point.Code));
+        Assert.Equal(["material.upload"], members.GetLoginMemberPermissionPoints(2).Select(point => point.Code));
     }
 
     [Fact]
-    public void FirstNodeUrlIsTheFirstNodeWithAUrl()
+    public void MenuNodeFindsItsNodesUrlsAndPaths()
     {
-        var tree = new MenuNode().AppendChildren(new MenuNode(), new MenuNode().AppendChildren(new MenuNode { Url = "second" }), new MenuNode { Url = "third" });
+        var leaf = new MenuNode { Id = "3", Title = "leaf", Url = "second", RouteTemplates = ["second", "second/{id}"] };
+        var tree = new MenuNode { Id = "1", Title = "root" }.AppendChildren(new MenuNode { Id = "2" }, new MenuNode { Title = "group" }.AppendChildren(leaf), new MenuNode { Url = "third", RouteTemplates = ["third"] });
         Assert.Equal("second", tree.GetFirstNodeUrl());
         Assert.Null(new MenuNode().AppendChildren(new MenuNode()).GetFirstNodeUrl());
+        Assert.Same(leaf, tree.FindById("3"));
+        Assert.Null(tree.FindById("9"));
+        Assert.Same(leaf, tree.FindByUrl($"/{host.Get<IOptions<MsAppClientSettingsOptions>>().Value.BasePath}/second"));
+        Assert.Same(leaf, tree.FindByRouteTemplate("second/{id}"));
+        Assert.Equal([("root", "second"), ("group", "second"), ("leaf", "second")], leaf.GetBreadcrumbItems());
+        Assert.Equal("second|second/*|third", tree.MatchPattern);
     }
 
     [Fact]

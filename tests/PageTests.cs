@@ -44,6 +44,11 @@ public class PageTests(HostFixture host)
         Assert.Contains("每页显示条数", page.Markup);
         Assert.Equal("hidden-value", host.Get<ISqlSugarClient>().Queryable<SystemConfigEntity>().First(config => config.Key == "page.size").Value);
 
+        page.FindAll("tr").Single(row => row.TextContent.Contains("page.size")).QuerySelector("button").Click();
+        Fill(page, "配置值", "");
+        Press(page, "保存");
+        Assert.Equal("", host.Get<ISqlSugarClient>().Queryable<SystemConfigEntity>().First(config => config.Key == "page.size").Value);
+
         page.FindAll("tr").Single(row => row.TextContent.Contains("page.size")).QuerySelectorAll("button")[1].Click();
         Assert.DoesNotContain("page.size", page.Markup);
 
@@ -67,10 +72,13 @@ public class PageTests(HostFixture host)
         void Upload() => manager.FindComponent<InputFile>().UploadFiles(InputFileContent.CreateFromBinary(png, "dot.png"));
         int Count(string text) => manager.Markup.Split(text).Length - 1;
 
+        var input = manager.FindComponent<InputFile>().Instance;
         Upload();
         manager.WaitForAssertion(() => Assert.Equal(1, Count("请选择素材组!")));
+        Assert.NotSame(input, manager.FindComponent<InputFile>().Instance);
 
         manager.FindAll(".mkb-tree-node").Single(node => node.TextContent.Contains("商品图片")).Click();
+        Assert.Contains("primary--text", manager.Find(".mkb-tree-node.active").ClassName);
         Upload();
         manager.WaitForAssertion(() => Assert.Contains("上传成功!", manager.Markup));
         var material = host.Get<ISqlSugarClient>().Queryable<MaterialEntity>().Where(row => row.Name == "dot.png").ToList().Last();

@@ -10,6 +10,8 @@ using BelraNo.Blazor.MsAppClient.Services;
 using Masa.Blazor.Presets;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Authorization;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.DependencyInjection;
 using SqlSugar;
 
@@ -80,6 +82,20 @@ public class SignInTests(HostFixture host)
     }
 
     [Fact]
+    public void LoginDenyRowRefusesSignInFromThatAddressOnly()
+    {
+        host.Get<ISqlSugarClient>().Insertable(new DenyAccessIpListEntity { Type = MsSecurityTypeEnum.LOGIN, IpAddress = "198.51.100.20" }).ExecuteCommand();
+        foreach (var (ip, refused) in new[] { ("198.51.100.20", true), ("198.51.100.21", false) })
+        {
+            host.Get<IHttpContextAccessor>().HttpContext = new DefaultHttpContext { RequestServices = host.Services.CreateScope().ServiceProvider, Connection = { RemoteIpAddress = IPAddress.Parse(ip) } };
+            var (context, login) = SubmitLogin("editor", "editor123");
+            var navigation = context.Services.GetRequiredService<NavigationManager>();
+            login.WaitForAssertion(() => Assert.Contains(refused ? "登录失败!" : MsAppClientService.SignInPath, refused ? login.Markup : navigation.Uri));
+        }
+        host.Get<IHttpContextAccessor>().HttpContext = null;
+    }
+
+    [Fact]
     public void WrongPasswordsLockTheMemberUntilTheLockEnds()
     {
         var app = host.Get<IMsAppService>();
@@ -131,6 +147,9 @@ public class SignInTests(HostFixture host)
         app.SetLoginVerifyCode("admin", "123456", DateTimeOffset.UtcNow.AddMinutes(1).ToUnixTimeMilliseconds());
         Assert.Null(app.VerifyCodeLogin("admin", "654321"));
         Assert.Equal(1, app.VerifyCodeLogin("admin", "123456").Id);
+        app.SetLoginVerifyCode("admin@demo.example", "123456", DateTimeOffset.UtcNow.AddMinutes(1).ToUnixTimeMilliseconds());
+        Assert.Equal(1, app.VerifyCodeLogin("admin@demo.example", "123456").Id);
+        Assert.Null(app.GetLoginVerifyCode("admin@demo.example"));
 
         app.SetLoginVerifyCode("admin", "123456", DateTimeOffset.UtcNow.AddMinutes(-1).ToUnixTimeMilliseconds());
         Assert.Null(app.GetLoginVerifyCode("admin"));
@@ -146,7 +165,7 @@ public class SignInTests(HostFixture host)
         Assert.NotNull(host.Get<IMsAppService>().Login("mail1", password));
         Assert.Null(host.Get<IMsAppService>().Login("mail1", "right123"));
 
-        var pickup = Directory.CreateDirectory("mail");
+        var pickup = Directory.CreateDirectory(Path.Combine(host.Get<IWebHostEnvironment>().ContentRootPath, "mail"));
         var before = pickup.GetFiles().Length;
         await members.SendPasswordEmail(member.Email, password);
         var mail = pickup.GetFiles().OrderBy(file => file.LastWriteTimeUtc).Last();
@@ -171,5 +190,6 @@ public class SignInTests(HostFixture host)
         var answer = await client.GetAsync(new Uri(navigation.Uri).PathAndQuery.TrimStart('/'));
         Assert.Contains("login?rt=", answer.Headers.Location.ToString());
         Assert.Equal(HttpStatusCode.Redirect, (await client.GetAsync("config")).StatusCode);
+        Assert.Contains(host.Get<ISqlSugarClient>().Queryable<MsOperateLogEntity>().ToList(), log => log.Desc == "退出登录" && log.OperateUserId == "1");
     }
 }

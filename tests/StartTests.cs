@@ -40,4 +40,15 @@ public class StartTests(HostFixture host)
         var admin = await host.SignedIn(1);
         Assert.Contains("系统配置管理", WebUtility.HtmlDecode(await admin.GetStringAsync("config")));
     }
+
+    [Fact]
+    public async Task ArrivingAtAPageShowsItsModuleSubMenuWithThePageMarked()
+    {
+        foreach (var (member, page, module) in new[] { (1L, "config", "系统"), (2L, "material", "素材") })
+        {
+            var html = WebUtility.HtmlDecode(await (await host.SignedIn(member)).GetStringAsync(page));
+            Assert.Contains($"m-subheader\">{module}<", html);
+            Assert.Matches($"m-border--active[^>]*><a class=\"m-list-item m-list-item--active[^>]*href=\"{page}\"", html);
+        }
+    }
 }

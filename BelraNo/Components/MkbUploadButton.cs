@@ -17,6 +17,11 @@ public class MkbUploadButton : MButton
     [Inject]
     protected IPopupService PopupService { get; set; }
 
+    /// <summary>
+    /// Keys the file input: a fresh one after each pick, so picking the same file again uploads it.
+    /// </summary>
+    private int Picks { get; set; }
+
     protected override string RootTag => "label";
 
     protected override void OnParametersSet()
@@ -28,8 +33,13 @@ public class MkbUploadButton : MButton
     protected override void BuildExtraContent(RenderTreeBuilder builder)
     {
         builder.OpenComponent<InputFile>(100);
+        builder.SetKey(Picks);
         builder.AddAttribute(101, "hidden", true);
-        builder.AddAttribute(102, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, args => Uploaded?.Invoke(args) ?? Task.CompletedTask));
+        builder.AddAttribute(102, "OnChange", EventCallback.Factory.Create<InputFileChangeEventArgs>(this, async args =>
+        {
+            await (Uploaded?.Invoke(args) ?? Task.CompletedTask);
+            Picks++;
+        }));
         builder.CloseComponent();
     }
 }

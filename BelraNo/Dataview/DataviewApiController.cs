@@ -26,7 +26,7 @@ public class DataviewApiController<T> : ControllerBase where T : BaseEntity, new
     }
 
     [HttpGet("{id}")]
-    public virtual T Get(long id) => Dataview.Get(id) ?? throw new KeyNotFoundException($"{id} not found");
+    public virtual T Get(long id) => Dataview.Get(id) ?? throw new KeyNotFoundException($"数据 {id} 不存在");
 
     [HttpPost]
     public virtual long Add([FromBody] T item) => Dataview.Add(item);

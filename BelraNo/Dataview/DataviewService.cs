@@ -56,7 +56,7 @@ public class DataviewService<T>(ISqlSugarClient db) where T : BaseEntity, new()
     /// </summary>
     public void Update(T item)
     {
-        var stored = db.Queryable<T>().InSingle(item.Id) ?? throw new KeyNotFoundException($"{item.Id} not found");
+        var stored = db.Queryable<T>().InSingle(item.Id) ?? throw new KeyNotFoundException($"数据 {item.Id} 不存在");
         foreach (var field in QueryIgnores.Where(p => p.GetValue(item) == null))
         {
             field.SetValue(item, field.GetValue(stored));

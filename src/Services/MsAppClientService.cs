@@ -31,6 +31,8 @@ public class MsAppClientService : IMsAppClientService
     private readonly AuthenticationStateProvider AuthProvider;
     private readonly IDataProtectionProvider ProtectionProvider;
     private readonly IOptionsMonitor<MsAppClientSettingsOptions> MsOptions;
+    private readonly IIpAccessControlService IpAccessControl;
+    private readonly IHttpContextAccessor HttpContextAccessor;
 
     /// <summary>
     /// The endpoint the next navigation passes, with its query, or null.
@@ -38,7 +40,8 @@ public class MsAppClientService : IMsAppClientService
     private string PendingSignPath;
 
     public MsAppClientService(IMsAppService appService, IMsMemberService memberService, ICaptchaProvider captchaProvider, NavigationManager navigation,
-        AuthenticationStateProvider authProvider, IDataProtectionProvider protectionProvider, IOptionsMonitor<MsAppClientSettingsOptions> options)
+        AuthenticationStateProvider authProvider, IDataProtectionProvider protectionProvider, IOptionsMonitor<MsAppClientSettingsOptions> options,
+        IIpAccessControlService ipAccessControl, IHttpContextAccessor httpContextAccessor)
     {
         AppService = appService;
         MemberService = memberService;
@@ -47,6 +50,8 @@ public class MsAppClientService : IMsAppClientService
         AuthProvider = authProvider;
         ProtectionProvider = protectionProvider;
         MsOptions = options;
+        IpAccessControl = ipAccessControl;
+        HttpContextAccessor = httpContextAccessor;
     }
 
     public string ClientId { get; } = Guid.NewGuid().ToString("N");
@@ -94,10 +99,14 @@ public class MsAppClientService : IMsAppClientService
     }
 
     /// <summary>
-    /// Checks the captcha stored under Login:{ClientId}, then the account and password.
+    /// Checks the client's address against the LOGIN lists, the captcha stored under Login:{ClientId}, then the account and password.
     /// </summary>
     public async Task<bool> Login(LoginFormModel loginFormModel)
     {
+        if (MsOptions.CurrentValue.UseIpAccessControl && HttpContextAccessor.HttpContext?.GetRemoteIpAddressToIPv4() is string ip && !IpAccessControl.VerifyLogin(ip))
+        {
+            return false;
+        }
         if (!CaptchaProvider.VerifyValue($"Login:{ClientId}", loginFormModel.VCode))
         {
             return false;

@@ -88,7 +88,7 @@ public class MsAppService : IMsAppService
     public MsAuthUserIdentity VerifyCodeLogin(string account, string code)
     {
         var member = FindMember(account);
-        if (member == null || string.IsNullOrEmpty(code) || GetLoginVerifyCode(member.Account) != code)
+        if (member == null || string.IsNullOrEmpty(code) || GetLoginVerifyCode(account) != code)
         {
             WriteLoginLog(account, MsLoginStatusEnum.FAIL);
             return null;
@@ -98,7 +98,7 @@ public class MsAppService : IMsAppService
             WriteLoginLog(account, MsLoginStatusEnum.LOCK);
             return null;
         }
-        Cache.Remove(LoginVerifyCodeCacheKey + member.Account);
+        Cache.Remove(LoginVerifyCodeCacheKey + account);
         return LoginSucceeded(member, account);
     }
 

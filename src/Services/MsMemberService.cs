@@ -44,7 +44,7 @@ public class MsMemberService : SimpleClient<MsMemberEntity>, IMsMemberService
         if (!string.IsNullOrEmpty(config.MailPickupDirectory))
         {
             client.DeliveryMethod = SmtpDeliveryMethod.SpecifiedPickupDirectory;
-            client.PickupDirectoryLocation = Directory.CreateDirectory(config.MailPickupDirectory).FullName;
+            client.PickupDirectoryLocation = Directory.CreateDirectory(Path.Combine(MkApp.WebHostEnvironment.ContentRootPath, config.MailPickupDirectory)).FullName;
         }
         if (!string.IsNullOrEmpty(config.SmtpUserName))
         {

@@ -135,6 +135,7 @@ public class MList : MasaContentBase
     [Parameter] public StringNumber Width { get; set; }
     protected override string RootClass => Cls(If(Dark, "theme--dark"), If(Dense, "m-list--dense"), If(Nav, "m-list--nav"));
     protected override string RootStyle => Css("width", Width);
+    protected override void BuildContent(RenderTreeBuilder b) => Cascade(b, this, ChildContent);
 }
 
 public class MListItemAction : MasaContentBase { }
@@ -222,7 +223,6 @@ public class MAppBar : MasaContentBase
     [Parameter] public bool App { get; set; }
     [Parameter] public bool Short { get; set; }
     [Parameter] public bool Flat { get; set; }
-    [Parameter] public bool ClippedLeft { get; set; }
     [Parameter] public bool Dark { get; set; }
     [Parameter] public string Color { get; set; }
     protected override string RootTag => "header";

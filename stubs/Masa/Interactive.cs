@@ -1,6 +1,7 @@
 // Stand-in for Masa.Blazor (not served by any registry here): components with state, selection, forms and popups.
 using System.Globalization;
 using System.Linq.Expressions;
+using System.Text.RegularExpressions;
 using BlazorComponent;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Forms;
@@ -11,7 +12,6 @@ namespace Masa.Blazor
 {
     public class MTabs : MasaContentBase
     {
-        [Parameter] public string SliderColor { get; set; }
         [Parameter] public StringNumber Value { get; set; }
         [Parameter] public EventCallback<StringNumber> ValueChanged { get; set; }
 
@@ -40,7 +40,8 @@ namespace Masa.Blazor
         protected override void BuildContent(RenderTreeBuilder b) => Cascade(b, this, ChildContent);
     }
 
-    /// <summary>An &lt;a href&gt; when Href is set, else a div; inside an MListItemGroup a click selects its Value.</summary>
+    /// <summary>An &lt;a href&gt; when Href is set, else a div; inside an MListItemGroup a click selects its Value, and so does
+    /// the current address in a Routable list when it matches MatchPattern (a regular expression), else Href.</summary>
     public class MListItem : MasaContentBase
     {
         [Parameter] public bool Dense { get; set; }
@@ -50,8 +51,18 @@ namespace Masa.Blazor
         [Parameter] public string MatchPattern { get; set; }
         [Parameter] public StringNumber Value { get; set; }
         [CascadingParameter] public MListItemGroup Group { get; set; }
+        [CascadingParameter] public MList List { get; set; }
+        [Inject] private NavigationManager Navigation { get; set; }
 
-        private bool Active => Group != null && Value != null && Group.Value == Value;
+        private bool Routed => List?.Routable == true && Navigation.ToBaseRelativePath(Navigation.Uri).Split('?', '#')[0] is var path
+            && (string.IsNullOrEmpty(MatchPattern) ? Href == path : Regex.IsMatch(path, MatchPattern, RegexOptions.IgnoreCase));
+        private bool Active => Routed || Group != null && Value != null && Group.Value == Value;
+
+        protected override async Task OnParametersSetAsync()
+        {
+            if (Group != null && Value != null && Group.Value != Value && Routed) await Group.Select(Value);
+        }
+
         protected override string RootTag => Href != null ? "a" : "div";
         protected override string RootClass => Cls(If(Active, "m-list-item--active"), If(Active, TextColor(Group?.Color)),
             If(Dense, "m-list-item--dense"), If(Link || Href != null || Group != null, "m-list-item--link"));
@@ -93,7 +104,6 @@ namespace Masa.Blazor
     {
         [Parameter] public RenderFragment<ActivatorProps> ActivatorContent { get; set; }
         [Parameter] public StringNumber MaxWidth { get; set; }
-        [Parameter] public bool OffsetY { get; set; }
         [Parameter] public bool Right { get; set; }
         private bool _open;
         private ActivatorProps _props;
@@ -121,7 +131,6 @@ namespace Masa.Blazor
         [Parameter] public bool Absolute { get; set; }
         [Parameter] public bool Dark { get; set; }
         [Parameter] public bool MiniVariant { get; set; }
-        [Parameter] public bool HideOverlay { get; set; }
         [Parameter] public string Color { get; set; }
         [Parameter] public StringNumber Width { get; set; }
         [Parameter] public bool? Value { get; set; }
@@ -233,7 +242,6 @@ namespace Masa.Blazor
     {
         [Parameter] public object Model { get; set; }
         [Parameter] public bool EnableValidation { get; set; }
-        [Parameter] public bool EnableI18n { get; set; }
         [Parameter] public RenderFragment<FormContext> ChildContent { get; set; }
         [Inject] private IServiceProvider ServiceProvider { get; set; }
         private EditContext _editContext;

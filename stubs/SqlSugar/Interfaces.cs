@@ -19,7 +19,6 @@ namespace SqlSugar
         ISugarQueryable<T> Where(Expression<Func<T, bool>> expression);
         ISugarQueryable<T> IncludesAllFirstLayer(params string[] ignoreProperyNameList);
         bool Any(Expression<Func<T, bool>> expression);
-        T First();
         T First(Expression<Func<T, bool>> expression);
         T InSingle(object pkValue);
         List<T> ToList();

@@ -27,7 +27,6 @@ namespace SqlSugar
         }
 
         public bool Any(Expression<Func<T, bool>> expression) => Rows(expression.Compile()).Any();
-        public T First() => Load(Rows().Take(1)).FirstOrDefault();
         public T First(Expression<Func<T, bool>> expression) => Load(Rows(expression.Compile()).Take(1)).FirstOrDefault();
 
         public T InSingle(object pkValue)

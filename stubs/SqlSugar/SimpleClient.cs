@@ -5,7 +5,6 @@ namespace SqlSugar
 {
     public class SimpleClient<T> : ISimpleClient<T> where T : class, new()
     {
-        public SimpleClient() { }
         public SimpleClient(ISqlSugarClient context) { Context = context; }
 
         public virtual ISqlSugarClient Context { get; set; }

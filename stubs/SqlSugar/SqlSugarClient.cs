@@ -15,8 +15,6 @@ namespace SqlSugar
         internal readonly object Sync = new();
         readonly Dictionary<Type, Table> tables = new();
 
-        public SqlSugarClient() { }
-
         public ISugarQueryable<T> Queryable<T>() where T : class, new() => new SugarQueryable<T>(this);
         public IInsertable<T> Insertable<T>(T insertObj) where T : class, new() => new SugarInsertable<T>(this, new List<T> { insertObj });
         public IInsertable<T> Insertable<T>(List<T> insertObjs) where T : class, new() => new SugarInsertable<T>(this, insertObjs);
