@@ -42,11 +42,12 @@ public class MaterialMkbUploadButton : MkbUploadButton
                         {
                             //用完需要自动释放
                             using (MemoryStream fileMemoryStreams = new MemoryStream())
+                            using (var fileReadStream = file.OpenReadStream(file.Size))
                             {
                                 // OpenReadStream's default limit is small, so the file size is
                                 // passed as the maximum; the copy buffers the whole file in
                                 // memory.
-                                await file.OpenReadStream(file.Size).CopyToAsync(fileMemoryStreams);
+                                await fileReadStream.CopyToAsync(fileMemoryStreams);
                                 // Rewind so the upload reads from the start of the buffered data.
                                 fileMemoryStreams.Position = 0;
 

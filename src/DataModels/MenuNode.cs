@@ -87,7 +87,7 @@ public class MenuNode
 
         RouteTemplates.ForEach(route =>
         {
-            string wildcardRoute = Regex.Replace(route, @"(\{.+\})", "*");
+            string wildcardRoute = Regex.Replace(route, @"(\{.+?\})", "*");
             if (!routes.Contains(wildcardRoute))
             {
                 routes.Add(wildcardRoute);

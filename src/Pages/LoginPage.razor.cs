@@ -299,6 +299,7 @@ namespace BelraNo.Blazor.MsAppClient.Pages
                 }
                 catch
                 {
+                    SubmitLoginLoading = false;
                     await CaptchaComponent.RefreshCode();
                     await PopupService.EnqueueSnackbarAsync("登录失败!", AlertTypes.Error);
                     StateHasChanged();

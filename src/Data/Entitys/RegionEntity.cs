@@ -33,7 +33,7 @@ namespace BelraNo.Blazor.MsAppClient.Data.Entitys
         ///  4 乡镇
         ///  5 社区
         /// </summary>
-        [SugarColumn(ColumnName = "level", Length = 3, ColumnDataType = "tinyint", DefaultValue = "1", IsOnlyIgnoreInsert = true)]
+        [SugarColumn(ColumnName = "level", Length = 3, ColumnDataType = "tinyint", DefaultValue = "1")]
         public int Level { get; set; } = 1;
 
         /// <summary>
