@@ -41,17 +41,17 @@ public class MaterialMkbUploadButton : MkbUploadButton
                         try
                         {
                             //用完需要自动释放
-                            using (MemoryStream fileMemoryStreams = new MemoryStream())
+                            using (MemoryStream fileMemoryStream = new MemoryStream())
                             using (var fileReadStream = file.OpenReadStream(file.Size))
                             {
                                 // OpenReadStream's default limit is small, so the file size is
                                 // passed as the maximum; the copy buffers the whole file in
                                 // memory.
-                                await fileReadStream.CopyToAsync(fileMemoryStreams);
+                                await fileReadStream.CopyToAsync(fileMemoryStream);
                                 // Rewind so the upload reads from the start of the buffered data.
-                                fileMemoryStreams.Position = 0;
+                                fileMemoryStream.Position = 0;
 
-                                result = await MaterialService.Upload(GroupId.Value, Type, fileMemoryStreams, file.Name, file.Size);
+                                result = await MaterialService.Upload(GroupId.Value, Type, fileMemoryStream, file.Name, file.Size);
 
                                 await PopupService.EnqueueSnackbarAsync("上传成功!", AlertTypes.None);
                             }

@@ -18,13 +18,13 @@ public class AccountValidatorAttribute : ValidationAttribute
         if (value != null)
         {
             //实例化对象
-            IMsMemberService? member = SysaLio.GetRequiredService<IMsMemberService>();
+            IMsMemberService? memberService = SysaLio.GetRequiredService<IMsMemberService>();
             IDistributedCache? cache = SysaLio.GetRequiredService<IDistributedCache>();
-            IMsAppClientService host = context.GetRequiredService<IMsAppClientService>();
+            IMsAppClientService appClient = context.GetRequiredService<IMsAppClientService>();
             var config = SysaLio.GetOptions<MsAppClientSettingsOptions>()!;
 
             //统计账号验证次数
-            int errerTimes = int.Parse(cache.GetString(LoginAccountValidateCachekey + host.ClientId) ?? "0");
+            int errerTimes = int.Parse(cache.GetString(LoginAccountValidateCachekey + appClient.ClientId) ?? "0");
 
             //账号验证错误次数过多，锁定登录
             if (errerTimes + 1 > config.AllowLoginMaxErrCount)
@@ -32,11 +32,11 @@ public class AccountValidatorAttribute : ValidationAttribute
                 return new ValidationResult($"由于账号错误次数过多，账号已被锁定，请{config.LoginErrerLockDuration}分钟后重试！", [context.MemberName!]);
             }
 
-            var user = member?.GetMsAppAuthUserByAccount(value.ToString()!);
+            var user = memberService?.GetMsAppAuthUserByAccount(value.ToString()!);
             if (user == null)
             {
                 //超时时间(默认15分钟后删除统计的验证错误次数)
-                cache.SetString(LoginAccountValidateCachekey + host.ClientId, (errerTimes + 1).ToString(), new DistributedCacheEntryOptions() { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(config.LoginErrerLockDuration) });
+                cache.SetString(LoginAccountValidateCachekey + appClient.ClientId, (errerTimes + 1).ToString(), new DistributedCacheEntryOptions() { AbsoluteExpirationRelativeToNow = TimeSpan.FromMinutes(config.LoginErrerLockDuration) });
                 return new ValidationResult("账号或邮箱错误！", [context.MemberName!]);
             }
 

@@ -7,8 +7,8 @@ namespace BelraNo.Blazor.MsAppClient.Layouts;
 /// </summary>
 public class MsFullPageLayout : LayoutComponentBase
 {
-    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder __builder)
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
     {
-        __builder.AddContent(0, Body);
+        builder.AddContent(0, Body);
     }
 }

@@ -260,9 +260,9 @@ namespace BelraNo.Blazor.MsAppClient.Pages
 
             string numA = RandomInstance.Next(1, 10).ToString();
             string numB = RandomInstance.Next(1, 10).ToString();
-            string tsk = signs[RandomInstance.Next(0, signs.Length)].ToString();
+            string sign = signs[RandomInstance.Next(0, signs.Length)].ToString();
 
-            CaptchaCodeValue = tsk switch
+            CaptchaCodeValue = sign switch
             {
                 "+" => (int.Parse(numA) + int.Parse(numB)).ToString(),
                 "-" => (int.Parse(numA) - int.Parse(numB)).ToString(),
@@ -272,7 +272,7 @@ namespace BelraNo.Blazor.MsAppClient.Pages
 
             StateHasChanged();
 
-            return Task.FromResult($"{numA}{tsk}{numB}");
+            return Task.FromResult($"{numA}{sign}{numB}");
         }
 
         // 按钮点击
