@@ -28,10 +28,10 @@ public class MaterialManager : ComponentBase
     }
 
     /// <summary>
-    /// Starts at 1, which is IMAGE, so the first tab is selected. Tab values are the enum's ints
+    /// Starts at IMAGE, so the first tab is selected. Tab values are the enum's ints
     /// (1, 2, 4), not tab indexes.
     /// </summary>
-    StringNumber MaterialTypeValue { get; set; } = 1;
+    StringNumber MaterialTypeValue { get; set; } = (int)MaterialTypeEnum.IMAGE;
     /// <summary>
     /// Each enum value is cast to int and then to StringNumber, so the tab values compare equal
     /// with MaterialTypeValue.

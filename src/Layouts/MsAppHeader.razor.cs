@@ -114,11 +114,9 @@ namespace BelraNo.Blazor.MsAppClient.Layouts
                             userItem.AddComponentParameter(31, "Class", "mx-0 my-auto");
                             userItem.AddAttribute(32, "ChildContent", (RenderFragment)(icon =>
                             {
-                                // This is the same 38 used for the logo height, so the avatar and
-                                // logo share a height in the bar.
-                                StringNumber avatarSize = 38;
+                                // The avatar takes the logo's height, so both share a height in the bar.
                                 icon.OpenComponent<MListItemAvatar>(33);
-                                icon.AddComponentParameter(34, "Size", avatarSize);
+                                icon.AddComponentParameter(34, "Size", logoHeight);
                                 icon.AddAttribute(35, "ChildContent", (RenderFragment)(avatar =>
                                 {
                                     avatar.OpenComponent<MImage>(36);
